@@ -7,9 +7,9 @@
 using System.IO;
 using System.Collections.Generic;
 using System.Text;
-using DravaTor.C.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 
-namespace DorsaVo
+namespace DravaTor
 {
 	/// <summary>
 	/// Summary description: Nastroje pro praci se textovymi soubory
@@ -92,6 +92,41 @@ namespace DorsaVo
 				} catch {}
 			}
 			return list.ToArray();
+		}
+
+
+
+		/// <summary>
+		/// Precte textovy soubor, pri chybe vrati prazdny retezec
+		/// </summary>
+		/// <param name="path">Umisteni souboru</param>
+		/// <returns></returns>
+		public static string ReadTryCatch( string path ) 
+		{
+			return Read( path );
+		}
+
+		/// <summary>
+		/// Precte radky textoveho souboru, pri chybe vrati prectene radky
+		/// </summary>
+		/// <param name="path">Umisteni souboru</param>
+		/// <returns></returns>
+		public static List<string> ReadLinesTryCatch( string path ) 
+		{
+			return new List<string>( ReadLines( path ) );
+		}
+
+		/// <summary>
+		/// Smaze soubor, chyba mazani je ignorovana
+		/// </summary>
+		/// <param name="path">Umisteni souboru</param>
+		public static void DeleteTryCatch( string path ) 
+		{
+			try 
+			{
+				File.Delete( path );
+			} 
+			catch {}
 		}
 
 

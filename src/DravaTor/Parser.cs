@@ -7,7 +7,7 @@ using System.IO;
 
 #endregion
 
-namespace DorsaVo
+namespace DravaTor
 {
 	/// <summary>
 	/// Summary description for Parser.
@@ -66,7 +66,10 @@ namespace DorsaVo
 			// Reload the image from the stream
 			stream.Seek(0, System.IO.SeekOrigin.Begin);
 			// The stream stays open because GDI+ needs it for the life of the returned image.
-			return System.Drawing.Image.FromStream(stream);
+			// Mono's encoder writes no resolution into the JPEG, so the source's is kept.
+			Bitmap jpeg = (Bitmap)System.Drawing.Image.FromStream(stream);
+			jpeg.SetResolution( image.HorizontalResolution, image.VerticalResolution );
+			return jpeg;
 		}
 
 		/// <summary>
