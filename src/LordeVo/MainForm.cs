@@ -353,7 +353,10 @@ namespace LordeVo
 			image.Save(stream, imageCodecInfo, encoderParameters);
 			stream.Seek(0, SeekOrigin.Begin);
 
-			return Image.FromStream(stream);
+			// Mono's encoder writes no resolution into the JPEG, so the source's is kept.
+			Bitmap result = (Bitmap)Image.FromStream(stream);
+			result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+			return result;
 		}
 	}
 }
