@@ -1,5 +1,7 @@
 using System.IO;
 
+using DravaTor;
+
 namespace DorsaVo
 {
 	/// <summary>

@@ -1,3 +1,4 @@
+using DravaTor;
 using DravaTor.C.Zip;
 using O2S.Components.PDF4NET;
 using System;
