@@ -8,7 +8,7 @@ namespace DravaTor
 	/// </summary>
 	class L
 	{
-		public static string LogPath = AppDomain.CurrentDomain.BaseDirectory + "Log.txt";
+		private static readonly string LogPath = AppDomain.CurrentDomain.BaseDirectory + "Log.txt";
 
 		public static void N( string text ) 
 		{
