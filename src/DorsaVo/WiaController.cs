@@ -149,6 +149,7 @@ namespace DorsaVo
                     {
                         return ScanImages(deviceID, resolution, brightness, contrast, DeviceDocumentHandling.FlatBed);
                     }
+                    break;
                 }
                 doScan = false;
                 if (handling == DeviceDocumentHandling.Feeder)

@@ -6,7 +6,9 @@
 // subfolder's name is the device's ID and its Name, and its image files, in name order, are the
 // sheets in the feeder. A transfer with "Document Handling Select" 1 (feeder) takes the next sheet
 // and, after the last one, throws a COMException holding 0x80210003 (feeder empty); with 2
-// (flatbed) it gives the first sheet. The JPEG it hands back carries the item's resolution.
+// (flatbed) it gives the first sheet. The JPEG it hands back carries the item's resolution. A file
+// that is no image is a jammed sheet: its transfer throws a COMException holding 0x80210002 (paper
+// jam), and it stays in the feeder.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -193,14 +195,15 @@ namespace WIA
         public object ShowTransfer(Item item, string formatID, bool cancelError)
         {
             DeviceInfo info = item.Device.Info;
+            bool feeder = item.Device.Properties.Number("Document Handling Select") == 1;
             string sheet;
-            if (item.Device.Properties.Number("Document Handling Select") == 1)
+            if (feeder)
             {
                 if (info.Next >= info.Sheets.Length)
                 {
                     throw new COMException("Exception from HRESULT: 0x80210003", unchecked((int)0x80210003));
                 }
-                sheet = info.Sheets[info.Next++];
+                sheet = info.Sheets[info.Next];
             }
             else
             {
@@ -211,7 +214,20 @@ namespace WIA
                 sheet = info.Sheets[0];
             }
 
-            return new ImageFile(Jpeg(sheet, item.Properties.Number("Horizontal Resolution"), item.Properties.Number("Vertical Resolution")));
+            byte[] jpeg;
+            try
+            {
+                jpeg = Jpeg(sheet, item.Properties.Number("Horizontal Resolution"), item.Properties.Number("Vertical Resolution"));
+            }
+            catch (Exception)
+            {
+                throw new COMException("Exception from HRESULT: 0x80210002", unchecked((int)0x80210002));
+            }
+            if (feeder)
+            {
+                info.Next++;
+            }
+            return new ImageFile(jpeg);
         }
 
         private static byte[] Jpeg(string path, int dpiX, int dpiY)

@@ -16,7 +16,7 @@ namespace LordeVo.Tests
 {
     /// <summary>
     /// The stand-in scanners of WIA_SCANNERS: ScanA holds a sheet of 400 x 600 pixels and one of
-    /// 600 x 400, ScanB one of 300 x 300.
+    /// 600 x 400, ScanB one of 300 x 300 and then one that jams.
     /// </summary>
     static class Scanners
     {
@@ -28,6 +28,7 @@ namespace LordeVo.Tests
             Sheet(Path.Combine(Folder, "ScanA"), "1.png", 400, 600);
             Sheet(Path.Combine(Folder, "ScanA"), "2.png", 600, 400);
             Sheet(Path.Combine(Folder, "ScanB"), "1.png", 300, 300);
+            File.WriteAllText(Path.Combine(Folder, "ScanB", "2.png"), "no image");
             Environment.SetEnvironmentVariable("WIA_SCANNERS", Folder);
         }
 

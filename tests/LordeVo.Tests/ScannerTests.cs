@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace LordeVo.Tests
@@ -36,6 +39,11 @@ namespace LordeVo.Tests
             Assert.Equal(new[] { "400x600" }, Scanners.Sizes(wia.ScanImages("ScanA", 300, 0, 0, DorsaVo.WiaController.DeviceDocumentHandling.Feeder)));
             Assert.Equal(new[] { "400x600" }, Scanners.Sizes(new DorsaVo.WiaController().ScanImages("ScanA", 300, 0, 0, DorsaVo.WiaController.DeviceDocumentHandling.FlatBed)));
             Assert.Throws<ArgumentException>(() => wia.ScanImages("NoSuch", 300, 0, 0, DorsaVo.WiaController.DeviceDocumentHandling.Feeder));
+
+            // A jammed sheet, with the feeder still ready, ends the scan with the sheets before it.
+            Task<List<Image>> jammed = Task.Run(() => wia.ScanImages("ScanB", 300, 0, 0, DorsaVo.WiaController.DeviceDocumentHandling.Feeder));
+            Assert.True(jammed.Wait(30000));
+            Assert.Equal(new[] { "300x300" }, Scanners.Sizes(jammed.Result));
         }
 
         [Fact]
