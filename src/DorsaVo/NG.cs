@@ -129,7 +129,7 @@ namespace DorsaVo
                 AppendError("Během přípravy naskenovaných dokumentů došlo k chybě! " + ex.Message);
             }
 
-            Request(Url, "ImportXml.aspx", "ImportXml", requestUrl =>
+            bool sent = Request(Url, "ImportXml.aspx", "ImportXml", requestUrl =>
             {
                 L.V("REQUEST/URL: " + requestUrl);
                 string response = Encoding.UTF8.GetString(new WebClient().UploadFile(requestUrl, "POST", zipPath));
@@ -137,6 +137,10 @@ namespace DorsaVo
 
                 ngefAspx_LordeVo_CreateTicket(requestUrl, response);
             });
+            if (!sent)
+            {
+                AppendError("Během odesílání naskenovaných dokumentů došlo k chybě!");
+            }
 
             Files.DeleteTryCatch(xmlPath);
             Files.DeleteTryCatch(zipPath);
@@ -145,16 +149,16 @@ namespace DorsaVo
         /// <summary>
         /// Sends to the final address of each variant of the page in turn until one answers: a
         /// variant refused with 401 is passed at once, after any other error the next is tried half
-        /// a second later.
+        /// a second later. False when none answered.
         /// </summary>
-        private static void Request(string url, string page, string name, Action<string> send)
+        private static bool Request(string url, string page, string name, Action<string> send)
         {
             foreach (string variant in TryUrl(url, page))
             {
                 try
                 {
                     send(FinalUrl(variant));
-                    return;
+                    return true;
                 }
                 catch (WebException ex) when ((ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Unauthorized)
                 {
@@ -167,6 +171,7 @@ namespace DorsaVo
 
                 Thread.Sleep(500);
             }
+            return false;
         }
 
         /// <summary>

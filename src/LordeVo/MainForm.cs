@@ -118,17 +118,20 @@ namespace LordeVo
 					{
 						ng.ImportXmlAspx(attachments);
 
-						foreach(Attachment attachment in attachments)
+						if(!ng.ContainsError)
 						{
-							try
+							foreach(Attachment attachment in attachments)
 							{
-								L.N("DELETE " + attachment.Path);
-								File.Delete(attachment.Path);
-							}
-							catch(Exception ex)
-							{
-								ng.AppendError("Během mazání naskenovaného dokumentu '" + attachment.Path + "' došlo k chybě! " + ex.Message);
-								L.E("DELETE " + attachment.Path, ex);
+								try
+								{
+									L.N("DELETE " + attachment.Path);
+									File.Delete(attachment.Path);
+								}
+								catch(Exception ex)
+								{
+									ng.AppendError("Během mazání naskenovaného dokumentu '" + attachment.Path + "' došlo k chybě! " + ex.Message);
+									L.E("DELETE " + attachment.Path, ex);
+								}
 							}
 						}
 					}

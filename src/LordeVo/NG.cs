@@ -53,6 +53,7 @@ namespace LordeVo
                                      AppendError("Během přípravy naskenovaných dokumentů došlo k chybě! " + ex.Message);
                               }
                               
+                              bool sent = false;
                               foreach (var url in TryUrl(Url, "ImportXml.aspx"))
                               {
                                      string requestUrl = url;
@@ -68,6 +69,7 @@ namespace LordeVo
 											DravaTor.L.V("RESPONSE: " + responseString);
 											
 											ngefAspx_LordeVo_CreateTicket(requestUrl, responseString);
+											sent = true;
 											break;
                                      } catch (Exception ex) {
                                             if (ex is WebException)
@@ -82,6 +84,10 @@ namespace LordeVo
                                      }
 
                                      Thread.Sleep(500);
+                              }
+
+                              if (!sent) {
+                                     AppendError("Během odesílání naskenovaných dokumentů došlo k chybě!");
                               }
 
                               DravaTor.Files.DeleteTryCatch(xmlPath);

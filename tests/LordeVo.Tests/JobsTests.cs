@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Xunit;
 
@@ -55,6 +56,13 @@ namespace LordeVo.Tests
         public void QueueSendsEveryFileThenDeletesThem(string program)
         {
             Installed installed = WithSettings(program, "Device: ScanA\n", "a.pdf", "b.jpg");
+            // Where no server answers, the run ends at its message once the last of the ten
+            // addresses has failed, and the files stay.
+            string log = installed.PathOf("Log.txt");
+            DateTime end = DateTime.Now.AddSeconds(90);
+            Assert.False(installed.Scan("LordeVo:S2;T2;http://127.0.0.1:9/app/Default.aspx;0/20;queue", () => DateTime.Now > end || File.Exists(log) && Regex.Matches(File.ReadAllText(log), " E ImportXml ").Count == 10));
+            Assert.Equal(2, Directory.GetFiles(installed.PathOf("Queue")).Length);
+
             using (WebApp web = new WebApp())
             {
                 Assert.True(installed.Scan("LordeVo:S2;T2;" + web.Url + ";0/20;queue"));

@@ -75,16 +75,19 @@ namespace DorsaVo.Actions
                 sn.ImportXmlAspx(attachments);
 
                 // Smazat úspěšně nahrané dokumenty
-                foreach (Attachment attachment in attachments)
+                if (!sn.ContainsError)
                 {
-                    try
+                    foreach (Attachment attachment in attachments)
                     {
-                        File.Delete(attachment.Path);
-                        sn.Log("DELETE " + attachment.Path + " OK");
-                    }
-                    catch (Exception ex)
-                    {
-                        sn.AppendError("Během mazání naskenovaného dokumentu '" + attachment.Path + "' došlo k chybě! " + ex.Message);
+                        try
+                        {
+                            File.Delete(attachment.Path);
+                            sn.Log("DELETE " + attachment.Path + " OK");
+                        }
+                        catch (Exception ex)
+                        {
+                            sn.AppendError("Během mazání naskenovaného dokumentu '" + attachment.Path + "' došlo k chybě! " + ex.Message);
+                        }
                     }
                 }
             }
