@@ -360,8 +360,9 @@ namespace LordeVo
 				});
 
 			}
-			catch
+			catch(Exception ex)
 			{
+				Invoke((MethodInvoker) delegate { TopMostMessageBox.Show("Během načítání nastavení a skenerů došlo k chybě! " + ex.Message); });
 			}
 			finally
 			{
