@@ -127,6 +127,9 @@ namespace DorsaVo
             catch (Exception ex)
             {
                 AppendError("Během přípravy naskenovaných dokumentů došlo k chybě! " + ex.Message);
+                Files.DeleteTryCatch(xmlPath);
+                Files.DeleteTryCatch(zipPath);
+                return;
             }
 
             bool sent = Request(Url, "ImportXml.aspx", "ImportXml", requestUrl =>

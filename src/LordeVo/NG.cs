@@ -51,6 +51,9 @@ namespace LordeVo
                                      DravaTor.Zip.ZipFiles(zipPath, new string[] { xmlPath }, false);
                               } catch (Exception ex) {
                                      AppendError("Během přípravy naskenovaných dokumentů došlo k chybě! " + ex.Message);
+                                     DravaTor.Files.DeleteTryCatch(xmlPath);
+                                     DravaTor.Files.DeleteTryCatch(zipPath);
+                                     return;
                               }
                               
                               bool sent = false;
