@@ -104,12 +104,16 @@ namespace LordeVo
          {
             try // Pokud se naskenuje na plátně, skener vyvolá: Document Feeder is empty
             {
-               // Exactly one page is taken from the glass; any error is ignored and the list may
-               // come back empty.
+               // Exactly one page is taken from the glass; an empty feeder is ignored and the list
+               // may come back empty, any other error propagates.
                ScanImage(dialog, item1, images);
             }
-            catch
+            catch (Exception ex)
             {
+               if (!ex.Message.Contains("0x80210003")) // Document Feeder is empty
+               {
+                  throw;
+               }
             }
          }
          else
