@@ -208,26 +208,28 @@ namespace DravaTor
 			// The file is copied in 4096-byte chunks, so large files are never held in memory
 			// whole.
 			byte[] buffer = new byte[4096];
-			ZipOutputStream zipStream = new ZipOutputStream( File.Create( zipfile ) );
-			// Level 6 trades speed against size on a 0 to 9 scale.
-			zipStream.SetLevel( 6 );
-        
-			string filename = Path.GetFileName( file );
-			using ( FileStream fileStream = File.OpenRead( file ) ) 
+			using ( ZipOutputStream zipStream = new ZipOutputStream( File.Create( zipfile ) ) ) 
 			{
-				// The entry is named after the file only, without its folder path.
-				zipStream.PutNextEntry( new ZipEntry( filename ) );
-				long sourceBytes = 0;
-				while ( sourceBytes < fileStream.Length ) 
+				// Level 6 trades speed against size on a 0 to 9 scale.
+				zipStream.SetLevel( 6 );
+        
+				string filename = Path.GetFileName( file );
+				using ( FileStream fileStream = File.OpenRead( file ) ) 
 				{
-					int read = fileStream.Read( buffer, 0, buffer.Length );
-					zipStream.Write( buffer, 0, read );
-					sourceBytes += read;
+					// The entry is named after the file only, without its folder path.
+					zipStream.PutNextEntry( new ZipEntry( filename ) );
+					long sourceBytes = 0;
+					while ( sourceBytes < fileStream.Length ) 
+					{
+						int read = fileStream.Read( buffer, 0, buffer.Length );
+						zipStream.Write( buffer, 0, read );
+						sourceBytes += read;
+					}
 				}
+				// Finish writes the zip central directory; without it the archive cannot be opened.
+				zipStream.Finish();
+				zipStream.Close();
 			}
-			// Finish writes the zip central directory; without it the archive cannot be opened.
-			zipStream.Finish();
-			zipStream.Close();
 		}
 	}
 }
