@@ -34,7 +34,10 @@ namespace DorsaVo
 
         public bool IsUriSchemeRegistered(string uri) 
         {
-            return Registry.ClassesRoot.OpenSubKey( uri ) != null;
+            using ( RegistryKey hKey = Registry.ClassesRoot.OpenSubKey( uri ) ) 
+            {
+                return hKey != null;
+            }
         }
 
         public void RegisterUriScheme( AppUriScheme scheme ) 

@@ -14,9 +14,10 @@ namespace LordeVo {
 		public Boolean IsUriSchemeRegistered(String uri)
 		{
 			RegistryKey rkRoot = Registry.ClassesRoot;
-			RegistryKey rkLookUp = rkRoot.OpenSubKey(uri);
-
-			return rkLookUp != null;
+			using (RegistryKey rkLookUp = rkRoot.OpenSubKey(uri))
+			{
+				return rkLookUp != null;
+			}
 		}
 
 		
